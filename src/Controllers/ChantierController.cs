@@ -1,0 +1,201 @@
+namespace Frigg.Controllers
+{
+    using Frigg.Model;
+    using Frigg.Model.Enum;
+    using Microsoft.AspNetCore.Mvc;
+    using Frigg.Configuration;
+    using Frigg.Communication;
+    using Npgsql;
+    using System.Net;
+    using System.Text.RegularExpressions;
+
+    /// <summary>
+    /// Gestion des chantiers
+    /// </summary>
+    [ApiController]
+    [Route("api/chantier")]
+    public class ChantierController : ControllerBase
+    {
+        [HttpPost("addChantier")]
+        public void addChantier([FromBody] AddChantier value)
+        {
+            var authHeader = this.HttpContext.Request.Headers["Authorization"];
+            User user = Routine.checkAuthorization(authHeader);
+
+            if (user != null)
+            {
+                if (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR)
+                {
+                    int type = BDDCommunication.getTypeStatutByName(value.statut);
+
+                    int id = BDDCommunication.insertNewChantier(value, type);
+                    foreach (AddPhoto photo in value.photos)
+                    {
+                        string fileName = FileCommunication.saveFile(photo.photo, id, false);
+                        int TypePhoto = BDDCommunication.getTypePhotoByName(photo.type.ToString());
+                        BDDCommunication.insertPhoto(id, fileName, TypePhoto);
+                    }
+
+                    foreach (int idPresation in value.prestations)
+                    {
+                        BDDCommunication.insertChantierPrestation(id, idPresation);
+                    }
+
+                    foreach (int idSupport in value.supports)
+                    {
+                        BDDCommunication.insertChantierSupport(id, idSupport);
+                    }
+                }
+            }
+        }
+
+        [HttpPost("addDetection")]
+        public IActionResult addChantier([FromBody] AddDetection value)
+        {
+            var authHeader = this.HttpContext.Request.Headers["Authorization"];
+
+            string connectionString = Frigg.Configuration.Configuration.getDataConnection();
+
+            User user = Routine.checkAuthorization(authHeader);
+
+            if (user != null)
+            {
+                if (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.CLIENT)
+                {
+                    int type = BDDCommunication.getTypeStatutByName(value.statut);
+
+                    int id = BDDCommunication.insertNewChantier(value, type);
+                    
+
+                    if (user.role == RoleUser.CLIENT || user.role == RoleUser.ADMINISTRATEUR)
+                    {
+                        using (NpgsqlConnection connection = new NpgsqlConnection(connectionString))
+                        {
+                            connection.Open();
+                            string sql1 = "SELECT * FROM Client WHERE id = @id;";
+                            NpgsqlCommand command = new NpgsqlCommand(sql1, connection);
+
+                            command.Parameters.AddWithValue("@id", value.idClient);
+                            NpgsqlDataReader reader;
+
+                            reader = command.ExecuteReader();
+                            Model.Client client = new Model.Client();
+                            while (reader.Read())
+                            {
+                                client = new Model.Client(reader);
+                            }
+
+                            reader.Close();
+                            command.Dispose();
+                            connection.Close();
+                            if (!string.IsNullOrEmpty(client.dataBase) && value.tags != null && value.tags.Keys.All(isValidColumnName))
+                            {
+                                using (NpgsqlConnection connection2 = new NpgsqlConnection(connectionString))
+                                {
+                                    connection2.Open();
+                                    string body = string.Join(", ", value.tags.Keys.ToArray());
+                                    body = body.Replace("[", "").Replace("]", "");
+
+                                    string body2 = string.Join(", @", value.tags.Keys.ToArray());
+                                    body2 = body2.Replace("[", "").Replace("]", "");
+
+                                    string sql2 = "INSERT INTO " + client.dataBase + " (id, " + body + ") VALUES (@id, @" + body2 + ");";
+                                    Console.WriteLine(sql2);
+                                    NpgsqlCommand command2 = new NpgsqlCommand(sql2, connection2);
+
+                                    command2.Parameters.AddWithValue("@id", id);
+
+                                    foreach (KeyValuePair<string, string> valPair in value.tags)
+                                    {
+                                        if (!string.IsNullOrEmpty(valPair.Key) && !string.IsNullOrEmpty(valPair.Value))
+                                        {
+                                            command2.Parameters.AddWithValue(String.Join("@", valPair.Key), valPair.Value);
+                                        }
+                                    }
+
+
+                                    command2.ExecuteNonQuery();
+                                    command2.Dispose();
+                                    connection2.Close();
+                                }
+                            }
+                        }
+                    }
+                    
+
+                    return Ok(id);
+                }
+            }
+            return Ok();
+        }
+
+        private static bool isValidColumnName(string key)
+        {
+            return key != null && Regex.IsMatch(key.Replace("[", "").Replace("]", ""), "^[A-Za-z_][A-Za-z0-9_]*$");
+        }
+
+
+        [HttpPost("updateChantier")]
+        public void updateChantier([FromBody] Chantier value)
+        {
+            var authHeader = this.HttpContext.Request.Headers["Authorization"];
+            User user = Routine.checkAuthorization(authHeader);
+
+            if (user != null)
+            {
+                if (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR)
+                {
+                    int id = value.id;
+                    int type = BDDCommunication.getTypeStatutByName(value.statut);
+
+                    BDDCommunication.updateChantier(value, type);
+
+                    foreach (AddPhoto photo in value.photos)
+                    {
+                        string fileName = FileCommunication.saveFile(photo.photo, id, false);
+                        int TypePhoto = BDDCommunication.getTypePhotoByName(photo.type.ToString());
+                        BDDCommunication.insertPhoto(id, fileName, TypePhoto);
+                    }
+
+                    foreach (int idPresation in value.prestations)
+                    {
+                        BDDCommunication.insertChantierPrestation(id, idPresation);
+                    }
+
+                    foreach (int idSupport in value.supports)
+                    {
+                        BDDCommunication.insertChantierSupport(id, idSupport);
+                    }
+                }
+            }
+        }
+
+        [HttpGet("getChantierById")]
+        public IActionResult GetById()
+        {
+            return Ok();
+
+        }
+
+        [HttpGet("getChantierByClient")]
+        public IActionResult IActionResultGetByClient()
+        {
+            return Ok();
+
+        }
+
+        [HttpGet("getChantierByUtilisateur")]
+        public IActionResult Get()
+        {
+            return Ok();
+
+        }
+
+        [HttpGet("getChantierAll")]
+        public IActionResult GetAll()
+        {
+            return Ok();
+
+        }
+    }
+}

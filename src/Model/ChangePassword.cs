@@ -1,0 +1,14 @@
+namespace Frigg.Model
+{
+    /// <summary>
+    /// Request body for a password change. token and oldPassword may be null.
+    /// </summary>
+    public class ChangePassword
+    {
+        public string? token { get; set; } = null!;
+
+        public string? oldPassword { get; set; } = null!;
+
+        public string newPassword { get; set; } = null!;
+    }
+}
