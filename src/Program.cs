@@ -1,5 +1,7 @@
 using Frigg.Configuration;
+using Frigg.Model;
 using Microsoft.AspNetCore.Authentication.Certificate;
+using Npgsql;
 
 internal class Program
 {
@@ -29,6 +31,9 @@ internal class Program
         // Static configuration is initialised from the built app's settings before any request
         // runs, so code reading it never sees it unset.
         Configuration.init(app.Configuration);
+        // The worksite status is bound as the enum itself (BDDCommunication.getTypeStatutByName),
+        // and the code opens plain connections, so the global mapper is the one they use.
+        NpgsqlConnection.GlobalTypeMapper.MapEnum<StatutChantier>();
         if (app.Environment.IsDevelopment())
         {
             app.UseSwagger();

@@ -25,7 +25,7 @@ namespace Frigg.Controllers
 
                 if (user != null)
                 {
-                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdMinodex()))
+                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdLyon()))
                     {
                         string connectionString = Configuration.Configuration.getDataConnection();
                         using (NpgsqlConnection connection = new NpgsqlConnection(connectionString))
@@ -71,7 +71,7 @@ namespace Frigg.Controllers
                 User user = Routine.checkAuthorization(authorization);
                 if (user != null)
                 {
-                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdMinodex()))
+                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdLyon()))
                     {
                         string connectionString = Configuration.Configuration.getDataConnection();
                         using (NpgsqlConnection connection = new NpgsqlConnection(connectionString))
@@ -109,7 +109,7 @@ namespace Frigg.Controllers
                 User user = Routine.checkAuthorization(authorization);
                 if (user != null)
                 {
-                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdMinodex()))
+                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdLyon()))
                     {
                         string connectionString = Configuration.Configuration.getDataConnection();
                         using (NpgsqlConnection connection = new NpgsqlConnection(connectionString))
@@ -156,7 +156,7 @@ namespace Frigg.Controllers
                 User user = Routine.checkAuthorization(authorization);
                 if (user != null)
                 {
-                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdMinodex()))
+                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdLyon()))
                     {
                         string connectionString = Configuration.Configuration.getDataConnection();
                         List<Contrat> list = new List<Contrat>();
@@ -205,7 +205,7 @@ namespace Frigg.Controllers
                 User user = Routine.checkAuthorization(authorization);
                 if (user != null)
                 {
-                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdMinodex()))
+                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdLyon()))
                     {
                         string connectionString = Configuration.Configuration.getDataConnection();
                         List<Contrat> list = new List<Contrat>();
@@ -255,7 +255,7 @@ namespace Frigg.Controllers
                 User user = Routine.checkAuthorization(authorization);
                 if (user != null)
                 {
-                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdMinodex()))
+                    if (user.role == RoleUser.ADMINISTRATEUR || (user.role == RoleUser.CLIENT && user.client.id == Configuration.Configuration.getIdLyon()))
                     {
                         string connectionString = Configuration.Configuration.getDataConnection();
                         using (NpgsqlConnection connection = new NpgsqlConnection(connectionString))

@@ -17,5 +17,6 @@ public enum RoleUser
     [EnumMember(Value = "Administrateur")] ADMINISTRATEUR = 1,
     [EnumMember(Value = "Operateur")] OPERATEUR = 2,
     [EnumMember(Value = "Client")] CLIENT = 3,
-    [EnumMember(Value = "No user")] NO_USER = 4
+    [EnumMember(Value = "No user")] NO_USER = 4,
+    [EnumMember(Value = "Error")] ERROR = 5
 }
