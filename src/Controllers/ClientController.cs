@@ -161,7 +161,7 @@ namespace Frigg.Controllers
 
                                 foreach (ClientUtilisateur cut in list)
                                 {
-                                    string sql2 = "SELECT * FROM Utilisateur INNER JOIN Client_Utilisateur ON Utilisateur.id = Client_Utilisateur.id_user WHERE Client_Utilisateur.id_client = @id;";
+                                    string sql2 = "SELECT * FROM Utilisateur INNER JOIN Client_Utilisateur ON Utilisateur.id = Client_Utilisateur.id_user INNER JOIN RoleUser ON Utilisateur.id_role = RoleUser.id WHERE Client_Utilisateur.id_client = @id;";
                                     using (NpgsqlCommand command2 = new NpgsqlCommand(sql2, connection))
                                     {
                                         command2.Parameters.AddWithValue("@id", id);
@@ -268,7 +268,7 @@ namespace Frigg.Controllers
                             Console.WriteLine("=========================================\n");
                             connection.Open();
                             string sql = "UPDATE Client SET enabled = FALSE WHERE id = @id;";
-                            sql += "UPDATE Utilisateur SET enabled = FALSE FROM Client_Utilisateur WHERE Utilisateur.id = Client_Utilisateur.id_utilisateur AND Client_Utilisateur.id_client = @id_cli;";
+                            sql += "UPDATE Utilisateur SET enabled = FALSE FROM Client_Utilisateur WHERE Utilisateur.id = Client_Utilisateur.id_user AND Client_Utilisateur.id_client = @id_cli;";
                             sql += "DELETE FROM Client_Utilisateur WHERE id_client = @id_client2;";
                             sql += "DELETE FROM Client_prestation WHERE id_client = @id_client;";
 

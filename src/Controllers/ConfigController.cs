@@ -47,7 +47,7 @@ namespace Frigg.Controllers
 
                                 foreach (ClientUtilisateur cut in list)
                                 {
-                                    string sql2 = "SELECT * FROM Utilisateur INNER JOIN Client_Utilisateur ON Utilisateur.id = Client_Utilisateur.id_user WHERE Client_Utilisateur.id_client = @id;";
+                                    string sql2 = "SELECT * FROM Utilisateur INNER JOIN Client_Utilisateur ON Utilisateur.id = Client_Utilisateur.id_user INNER JOIN RoleUser ON Utilisateur.id_role = RoleUser.id WHERE Client_Utilisateur.id_client = @id;";
                                     using (NpgsqlCommand command2 = new NpgsqlCommand(sql2, connection))
                                     {
                                         command2.Parameters.AddWithValue("@id", idClient);

@@ -124,7 +124,7 @@ namespace Frigg.Controllers
                             using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
                             {
                                 command.Parameters.AddWithValue("@id", id);
-                                command.Parameters.AddWithValue("@updated_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                                command.Parameters.AddWithValue("@updated_at", DateTime.Now);
                                 command.Parameters.AddWithValue("@treatment", true);
                                 command.Parameters.AddWithValue("@treatment_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 

@@ -14,17 +14,18 @@ namespace Frigg.Controllers
     [ApiController]
     public class PrestationController : ControllerBase
     {
+        [NonAction]
         public HttpContext GetHttpContext()
         {
             return HttpContext;
         }
 
         [HttpPost("add")]
-        public IActionResult addPrestation([FromBody] List<string> list, HttpContext httpContext)
+        public IActionResult addPrestation([FromBody] List<string> list)
         {
             try
             {
-                var authorization = httpContext.Request.Headers["Authorization"];
+                var authorization = GetHttpContext().Request.Headers["Authorization"];
 
                 User user = Routine.checkAuthorization(authorization);
               

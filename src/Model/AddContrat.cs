@@ -77,7 +77,7 @@ namespace Frigg.Model
         [ExcelColumnName("photo")]
         public string pathPhoto { get; set; }
         /// <summary>
-        /// Inserts into Contrat_Lyon and returns the new id. created_at and updated_at both take
+        /// Inserts into Contrat_Minodex and returns the new id. created_at and updated_at both take
         /// the server time when the command is built.
         /// </summary>
         public NpgsqlCommand generateCommandInsert(NpgsqlConnection connection)
@@ -86,7 +86,7 @@ namespace Frigg.Model
             // Several string properties have no default, so an empty spreadsheet cell can leave
             // them null. A null parameter makes the command fail at execution unless it is passed
             // as DBNull.Value.
-            string sql = "INSERT INTO Contrat_Lyon (created_at, updated_at, numero_adress, address, address2_compl, longitude, latitude, social_reason, file_pdf, numero_contract, id_type_contract, quantity, id_type_habitation, amount, treatment, treatment_at, ref_painting_city, ref_painting_renvotia, commentaire, district, client_name, shop_name, enabled, photo) " +
+            string sql = "INSERT INTO Contrat_Minodex (created_at, updated_at, numero_adress, address, address2_compl, longitude, latitude, social_reason, file_pdf, numero_contract, id_type_contract, quantity, id_type_habitation, amount, treatment, treatment_at, ref_painting_city, ref_painting_renvotia, commentaire, district, client_name, shop_name, enabled, photo) " +
                 "VALUES (@created_at, @updated_at, @numero_adress, @address, @address2_compl, @longitude, @latitude, @social_reason, @file_pdf, @numero_contract, @id_type_contract, @quantity, @id_type_habitation, @amount, @treatment, @treatment_at, @ref_painting_city, @ref_painting_renvotia, @commentaire, @district, @client_name, @shop_name, @enabled, @photo) RETURNING id;";
 
 

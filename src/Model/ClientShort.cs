@@ -15,8 +15,8 @@ namespace Frigg.Model
 
         /// <summary>
         /// Street number, street and address2 are joined with single spaces, so an empty address2
-        /// leaves a trailing space. Unlike Client, latitude and longitude are cast straight to
-        /// double here.
+        /// leaves a trailing space. As in Client, the numeric latitude and longitude are unboxed as
+        /// decimal before converting to double.
         /// </summary>
         public ClientShort(NpgsqlDataReader reader)
         {
@@ -28,8 +28,8 @@ namespace Frigg.Model
               + " " + "" + reader["address2"];
             codeZip = (string)reader["code"];
             city = (string)reader["city"];
-            lat = (double)reader["latitude"];
-            lng = (double)reader["longitude"];
+            lat = (double)(decimal)reader["latitude"];
+            lng = (double)(decimal)reader["longitude"];
 
         }
  
