@@ -170,32 +170,80 @@ namespace Frigg.Controllers
             }
         }
 
+        [ProducesResponseType(typeof(Chantier), 200)]
         [HttpGet("getChantierById")]
-        public IActionResult GetById()
+        public IActionResult GetById(int id)
         {
-            return Ok();
+            User user = Routine.checkAuthorization(this.HttpContext.Request.Headers["Authorization"]);
 
+            if (user != null && (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR))
+            {
+                return Ok(readChantiers("SELECT * FROM Chantier WHERE id = @id;", id)[0]);
+            }
+            return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
         }
 
+        [ProducesResponseType(typeof(List<Chantier>), 200)]
         [HttpGet("getChantierByClient")]
-        public IActionResult IActionResultGetByClient()
+        public IActionResult IActionResultGetByClient(int id)
         {
-            return Ok();
+            User user = Routine.checkAuthorization(this.HttpContext.Request.Headers["Authorization"]);
 
+            if (user != null && (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR || (user.role == RoleUser.CLIENT && user.client.id == id)))
+            {
+                return Ok(readChantiers("SELECT * FROM Chantier WHERE id_client = @id;", id));
+            }
+            return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
         }
 
+        [ProducesResponseType(typeof(List<Chantier>), 200)]
         [HttpGet("getChantierByUtilisateur")]
-        public IActionResult Get()
+        public IActionResult Get(int id)
         {
-            return Ok();
+            User user = Routine.checkAuthorization(this.HttpContext.Request.Headers["Authorization"]);
 
+            if (user != null && (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR))
+            {
+                return Ok(readChantiers("SELECT * FROM Chantier WHERE id_operateur = @id;", id));
+            }
+            return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
         }
 
+        [ProducesResponseType(typeof(List<Chantier>), 200)]
         [HttpGet("getChantierAll")]
         public IActionResult GetAll()
         {
-            return Ok();
+            User user = Routine.checkAuthorization(this.HttpContext.Request.Headers["Authorization"]);
 
+            if (user != null && (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR))
+            {
+                return Ok(readChantiers("SELECT * FROM Chantier;", 0));
+            }
+            return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
+        }
+
+        /// <summary>
+        /// Runs the query with id bound as @id and reads each row as a worksite.
+        /// </summary>
+        private static List<Chantier> readChantiers(string sql, int id)
+        {
+            List<Chantier> list = new List<Chantier>();
+            using (NpgsqlConnection connection = new NpgsqlConnection(Frigg.Configuration.Configuration.getDataConnection()))
+            {
+                connection.Open();
+                using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
+                {
+                    command.Parameters.AddWithValue("@id", id);
+                    NpgsqlDataReader reader = command.ExecuteReader();
+                    while (reader.Read())
+                    {
+                        list.Add(new Chantier(reader));
+                    }
+                    reader.Close();
+                }
+                connection.Close();
+            }
+            return list;
         }
     }
 }
