@@ -16,7 +16,7 @@ namespace Frigg.Controllers
     {
         [HttpPost("addChantierPicture")]
         [Consumes("multipart/form-data")]
-        public IActionResult sendChantierPictureDetection([FromForm] int idChantier, IFormFile file)
+        public IActionResult sendChantierPictureDetection([FromForm] int idChantier, IFormFile? file)
         {
             try
             {
@@ -49,7 +49,7 @@ namespace Frigg.Controllers
 
         [HttpPost("addFilesContrat")]
         [Consumes("multipart/form-data")]
-        public IActionResult sendContratDocument([FromForm] int idContrat, IFormFile filePdf, IFormFile filePhoto)
+        public IActionResult sendContratDocument([FromForm] int idContrat, IFormFile? filePdf, IFormFile? filePhoto)
         {
             try
             {
