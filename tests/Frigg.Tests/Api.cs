@@ -11,8 +11,9 @@ using Xunit;
 namespace Frigg.Tests;
 
 /// <summary>
-/// The real service over the database that db/setup.sh made, with a files folder of its own and a
-/// client of its own as the contract client (Parameters:idLyon). Tests write their own rows.
+/// The real service in Development mode over the database that db/setup.sh made, with a files
+/// folder of its own and a client of its own as the contract client (Parameters:idLyon). Tests
+/// write their own rows.
 /// </summary>
 public class Api : WebApplicationFactory<Routine>
 {
@@ -24,12 +25,15 @@ public class Api : WebApplicationFactory<Routine>
     {
         Configuration.Configuration.init(new ConfigurationBuilder()
             .AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Build());
-        Connection = Configuration.Configuration.getDataConnection();
+        // A connection string of the tests' own, so that the service's connections don't come
+        // from a pool opened before its start registers the StatutChantier mapping.
+        Connection = Configuration.Configuration.getDataConnection() + ";Application Name=Frigg.Tests";
         LyonClient = AddClient();
     }
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
+        builder.UseEnvironment("Development");
         builder.UseSetting("Parameters:idLyon", LyonClient.ToString());
         builder.UseSetting("Parameters:pathPhoto", Path.Combine(Files, "photos"));
         builder.UseSetting("Parameters:pathContrat", Path.Combine(Files, "contrats"));
@@ -58,6 +62,12 @@ public class Api : WebApplicationFactory<Routine>
         Unique("client"), dataBase)[0];
 
     /// <summary>
+    /// A row of Support or Prestation, which hold a name and an enabled flag.
+    /// </summary>
+    public int AddNamed(string table, bool enabled = true) =>
+        (int)Sql($"INSERT INTO {table} (name, enabled) VALUES (@p0, @p1) RETURNING id;", Unique(table), enabled)[0];
+
+    /// <summary>
     /// A caller with a user of this role (1 administrator, 2 operator, 3 client) and a token that
     /// expires after the given hours; a client user is linked to the client.
     /// </summary>
@@ -73,6 +83,11 @@ public class Api : WebApplicationFactory<Routine>
         http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
         return http;
     }
+
+    /// <summary>
+    /// A number that no row has taken yet, from the sequence of the table's ids.
+    /// </summary>
+    public int NewId(string table) => (int)(long)Sql($"SELECT nextval('{table}_id_seq');")[0];
 
     public static string Unique(string name) => name + Guid.NewGuid().ToString("N");
 }
