@@ -1,4 +1,5 @@
 using System.Net.Http.Headers;
+using System.Text.Json;
 using Frigg.Configuration;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -88,6 +89,21 @@ public class Api : WebApplicationFactory<Routine>
     /// A number that no row has taken yet, from the sequence of the table's ids.
     /// </summary>
     public int NewId(string table) => (int)(long)Sql($"SELECT nextval('{table}_id_seq');")[0];
+
+    /// <summary>
+    /// A caller whose token is in no row.
+    /// </summary>
+    public HttpClient Unknown()
+    {
+        var http = CreateClient();
+        http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Unique("unknown"));
+        return http;
+    }
+
+    /// <summary>
+    /// The ids of a JSON list.
+    /// </summary>
+    public static List<int> Ids(JsonElement list) => list.EnumerateArray().Select(e => e.GetProperty("id").GetInt32()).ToList();
 
     public static string Unique(string name) => name + Guid.NewGuid().ToString("N");
 }

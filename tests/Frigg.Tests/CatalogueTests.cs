@@ -29,7 +29,7 @@ public class CatalogueTests(Api api)
     public async Task GetListGivesTheEnabledOnes(string route, string table)
     {
         int enabled = api.AddNamed(table), disabled = api.AddNamed(table, false);
-        var ids = (await api.As(2).GetFromJsonAsync<JsonElement>($"api/{route}/getList")).EnumerateArray().Select(s => s.GetProperty("id").GetInt32()).ToList();
+        var ids = Api.Ids(await api.As(2).GetFromJsonAsync<JsonElement>($"api/{route}/getList"));
 
         Assert.Contains(enabled, ids);
         Assert.DoesNotContain(disabled, ids);

@@ -42,8 +42,6 @@ public class ChantierTests(Api api)
         return (client, operateur, [first, second, await detection.Content.ReadFromJsonAsync<int>()], names);
     }
 
-    static List<int> Ids(JsonElement list) => list.EnumerateArray().Select(c => c.GetProperty("id").GetInt32()).ToList();
-
     [Fact]
     public async Task AddChantierStoresTheWorksiteWithItsStatusAndLinks()
     {
@@ -123,7 +121,7 @@ public class ChantierTests(Api api)
     {
         var (client, _, ids, _) = await ThreeWorksites(api.As(1));
 
-        Assert.Equal(ids, Ids(await api.As(3, client).GetFromJsonAsync<JsonElement>($"api/chantier/getChantierByClient?id={client}")).Order());
+        Assert.Equal(ids, Api.Ids(await api.As(3, client).GetFromJsonAsync<JsonElement>($"api/chantier/getChantierByClient?id={client}")).Order());
     }
 
     [Fact]
@@ -131,7 +129,7 @@ public class ChantierTests(Api api)
     {
         var (_, operateur, ids, _) = await ThreeWorksites(api.As(1));
 
-        Assert.Equal(ids[..2], Ids(await api.As(2).GetFromJsonAsync<JsonElement>($"api/chantier/getChantierByUtilisateur?id={operateur}")).Order());
+        Assert.Equal(ids[..2], Api.Ids(await api.As(2).GetFromJsonAsync<JsonElement>($"api/chantier/getChantierByUtilisateur?id={operateur}")).Order());
     }
 
     [Fact]
@@ -139,6 +137,6 @@ public class ChantierTests(Api api)
     {
         var (_, _, ids, _) = await ThreeWorksites(api.As(1));
 
-        Assert.Subset(Ids(await api.As(2).GetFromJsonAsync<JsonElement>("api/chantier/getChantierAll")).ToHashSet(), ids.ToHashSet());
+        Assert.Subset(Api.Ids(await api.As(2).GetFromJsonAsync<JsonElement>("api/chantier/getChantierAll")).ToHashSet(), ids.ToHashSet());
     }
 }

@@ -8,8 +8,7 @@ namespace Frigg.Tests;
 [Collection("api")]
 public class ClientTests(Api api)
 {
-    async Task<List<int>> ListedClients() => (await api.As(2).GetFromJsonAsync<JsonElement>("api/client/getList"))
-        .EnumerateArray().Select(c => c.GetProperty("id").GetInt32()).ToList();
+    async Task<List<int>> ListedClients() => Api.Ids(await api.As(2).GetFromJsonAsync<JsonElement>("api/client/getList"));
 
     [Fact]
     public async Task AddStoresTheClientWithItsPhotoLimitsAsJson()

@@ -57,7 +57,7 @@ public class ContractTests(Api api)
         int enabled = await Add(admin), disabled = await Add(admin);
         api.Sql("UPDATE Contrat_Minodex SET enabled = FALSE WHERE id = @p0;", disabled);
 
-        var ids = (await admin.GetFromJsonAsync<JsonElement>("api/contract/getList")).EnumerateArray().Select(c => c.GetProperty("id").GetInt32()).ToList();
+        var ids = Api.Ids(await admin.GetFromJsonAsync<JsonElement>("api/contract/getList"));
 
         Assert.Contains(enabled, ids);
         Assert.DoesNotContain(disabled, ids);

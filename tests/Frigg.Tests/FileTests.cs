@@ -54,9 +54,7 @@ public class FileTests(Api api)
         Assert.Empty(api.Sql("SELECT id FROM Photo WHERE id_chantier = @p0;", chantier));
         Assert.False(Directory.Exists(Path.Combine(api.Files, "photos", chantier.ToString())));
 
-        var unknown = api.CreateClient();
-        unknown.DefaultRequestHeaders.Add("Authorization", "Bearer " + Api.Unique("unknown"));
-        var refused = await unknown.PostAsync("api/file/addChantierPicture", Form("idChantier", chantier, "file:front.jpg"));
+        var refused = await api.Unknown().PostAsync("api/file/addChantierPicture", Form("idChantier", chantier, "file:front.jpg"));
         Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
         Assert.Empty(api.Sql("SELECT id FROM Photo WHERE id_chantier = @p0;", chantier));
     }

@@ -62,6 +62,6 @@ public class PrestationTests(Api api)
 
         var list = await api.As(3, client).GetFromJsonAsync<JsonElement>($"api/prestation/getListByClient?id={client}");
 
-        Assert.Equal([first, second], list.EnumerateArray().Select(p => p.GetProperty("id").GetInt32()).Order());
+        Assert.Equal([first, second], Api.Ids(list).Order());
     }
 }

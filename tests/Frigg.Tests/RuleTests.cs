@@ -14,10 +14,7 @@ public class RuleTests(Api api)
     [Fact]
     public async Task MissingUnknownAndExpiredTokensAreRefused()
     {
-        var unknown = api.CreateClient();
-        unknown.DefaultRequestHeaders.Add("Authorization", "Bearer " + Api.Unique("unknown"));
-
-        foreach (var http in new[] { api.CreateClient(), unknown, api.As(1, hours: -1) })
+        foreach (var http in new[] { api.CreateClient(), api.Unknown(), api.As(1, hours: -1) })
         {
             var answer = await http.GetAsync("api/support/getList");
             Assert.Equal(HttpStatusCode.Unauthorized, answer.StatusCode);
