@@ -23,7 +23,7 @@ public class BDDCommunication
     public static int getTypeStatutByName(StatutChantier name)
     {
         int result = -1;
-        NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
+        using NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
         conn.Open();
         var sql = "SELECT * FROM TypeStatut WHERE name = @name";
         NpgsqlCommand command = new NpgsqlCommand(sql, conn);
@@ -50,7 +50,7 @@ public class BDDCommunication
     {
         int result = -1;
 
-        NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
+        using NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
         conn.Open();
 
         // The implementation builds the command on this open connection. This method executes it,
@@ -78,7 +78,7 @@ public class BDDCommunication
     {
         int result = -1;
 
-        NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
+        using NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
         conn.Open();
 
         NpgsqlCommand commandUpdate = chantier.updateChantier(conn, idStatut);
@@ -98,7 +98,7 @@ public class BDDCommunication
     {
         int result = -1;
 
-        NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
+        using NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
         conn.Open();
 
         var sql = "SELECT * FROM TypePhoto WHERE name = @name";
@@ -122,7 +122,7 @@ public class BDDCommunication
     /// </summary>
     public static void insertPhoto(int idChantier, string path, int idTypePhoto)
     {
-        NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
+        using NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
         conn.Open();
 
         var sql =
@@ -143,7 +143,7 @@ public class BDDCommunication
     /// </summary>
     public static void insertChantierPrestation(int idChantier, int idPrestation)
     {
-        NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
+        using NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
         conn.Open();
 
         var sql =
@@ -162,7 +162,7 @@ public class BDDCommunication
     /// </summary>
     public static void insertChantierSupport(int idChantier, int idSupport)
     {
-        NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
+        using NpgsqlConnection conn = new NpgsqlConnection(Configuration.getDataConnection());
         conn.Open();
 
         var sql =

@@ -105,7 +105,7 @@ public class Routine
                 return null;
             }
         }
-        catch (SqlException e)
+        catch (NpgsqlException e)
         {
             Console.WriteLine(e.ToString());
         }

@@ -107,9 +107,9 @@ namespace Frigg.Controllers
 
                                     foreach (KeyValuePair<string, string> valPair in value.tags)
                                     {
-                                        if (!string.IsNullOrEmpty(valPair.Key) && !string.IsNullOrEmpty(valPair.Value))
+                                        if (!string.IsNullOrEmpty(valPair.Key))
                                         {
-                                            command2.Parameters.AddWithValue(String.Join("@", valPair.Key), valPair.Value);
+                                            command2.Parameters.AddWithValue(String.Join("@", valPair.Key.Replace("[", "").Replace("]", "")), string.IsNullOrEmpty(valPair.Value) ? DBNull.Value : valPair.Value);
                                         }
                                     }
 
@@ -178,7 +178,8 @@ namespace Frigg.Controllers
 
             if (user != null && (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR))
             {
-                return Ok(readChantiers("SELECT * FROM Chantier WHERE id = @id;", id)[0]);
+                List<Chantier> list = readChantiers("SELECT * FROM Chantier WHERE id = @id;", id);
+                return list.Count > 0 ? Ok(list[0]) : NotFound();
             }
             return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
         }

@@ -52,7 +52,7 @@ namespace Frigg.Controllers
                 }
                 
             }
-            catch (SqlException exp)
+            catch (NpgsqlException exp)
             {
                 Console.WriteLine(exp.ToString());
                 return BadRequest(exp.ToString());
@@ -114,7 +114,7 @@ namespace Frigg.Controllers
                 }
 
             }
-            catch (SqlException exp)
+            catch (NpgsqlException exp)
             {
                 Console.WriteLine(exp.ToString());
                 return BadRequest(exp.ToString());
@@ -178,7 +178,7 @@ namespace Frigg.Controllers
                                 Console.WriteLine("Inserting Prestation Data Successfully");
 
                                 connection.Close();
-                                return Ok(list[0]);
+                                return list.Count > 0 ? Ok(list[0]) : NotFound();
                             }
 
                         }
@@ -194,7 +194,7 @@ namespace Frigg.Controllers
                 }
 
             }
-            catch (SqlException exp)
+            catch (NpgsqlException exp)
             {
                 Console.WriteLine(exp.ToString());
                 return BadRequest(exp.ToString());
@@ -237,7 +237,7 @@ namespace Frigg.Controllers
                 }
 
             }
-            catch (SqlException exp)
+            catch (NpgsqlException exp)
             {
                 Console.WriteLine(exp.ToString());
                 return BadRequest(exp.ToString());
@@ -299,7 +299,7 @@ namespace Frigg.Controllers
                 }
 
             }
-            catch (SqlException exp)
+            catch (NpgsqlException exp)
             {
                 Console.WriteLine(exp.ToString());
                 return BadRequest(exp.ToString());

@@ -64,7 +64,7 @@ namespace Frigg.Controllers
                                 Console.WriteLine("Inserting Prestation Data Successfully");
 
                                 connection.Close();
-                                return Ok(list[0]);
+                                return list.Count > 0 ? Ok(list[0]) : NotFound();
                             }
 
                         }
@@ -80,7 +80,7 @@ namespace Frigg.Controllers
                 }
 
             }
-            catch (SqlException exp)
+            catch (NpgsqlException exp)
             {
                 Console.WriteLine(exp.ToString());
                 return BadRequest(exp.ToString());

@@ -55,7 +55,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -93,7 +93,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -139,7 +139,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -188,7 +188,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -232,14 +232,14 @@ namespace Frigg.Controllers
                                 Console.WriteLine("Inserting Prestation Data Successfully");
 
                                 connection.Close();
-                                return Ok(list[0]);
+                                return list.Count > 0 ? Ok(list[0]) : NotFound();
                             }
                         }
                     }
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -283,7 +283,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());

@@ -60,7 +60,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -108,7 +108,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -156,7 +156,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -206,7 +206,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -254,7 +254,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -298,14 +298,14 @@ namespace Frigg.Controllers
                                 Console.WriteLine("Inserting Prestation Data Successfully");
 
                                 connection.Close();
-                                return Ok(list[0]);
+                                return list.Count > 0 ? Ok(list[0]) : NotFound();
                             }
                         }
                     }
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());
@@ -356,7 +356,7 @@ namespace Frigg.Controllers
                 }
                 return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             }
-            catch (SqlException ex)
+            catch (NpgsqlException ex)
             {
                 Console.WriteLine(ex.ToString());
                 return BadRequest(ex.ToString());

@@ -71,9 +71,9 @@ public class SupportController : ControllerBase
 				return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
 			}
 		}
-		catch (SqlException e)
+		catch (NpgsqlException e)
 		{
-			// Only SqlException is handled here; any other exception type leaves this method.
+			// Only NpgsqlException is handled here; any other exception type leaves this method.
 			Console.WriteLine(e.ToString());
 			return BadRequest(e.ToString());
 		}
@@ -125,7 +125,7 @@ public class SupportController : ControllerBase
 				return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
 			}
 		}
-		catch (SqlException e)
+		catch (NpgsqlException e)
 		{
 			Console.WriteLine(e.ToString());
 			return BadRequest(e.ToString());
@@ -185,7 +185,7 @@ public class SupportController : ControllerBase
             return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             
         }
-        catch (SqlException e)
+        catch (NpgsqlException e)
         {
             Console.WriteLine(e.ToString());
             return BadRequest(e.ToString());
@@ -239,7 +239,7 @@ public class SupportController : ControllerBase
                         con.Close();
                         // Only the first matching row is returned; the query selects by id, so at
                         // most one row is expected and any others are ignored.
-                        return Ok(supportList[0]);
+                        return supportList.Count > 0 ? Ok(supportList[0]) : NotFound();
                     }
                 }
             }
@@ -247,7 +247,7 @@ public class SupportController : ControllerBase
             return Unauthorized("L'utilisateur n'est pas reconnu !!! Vous devez vous reconnecter ou bien demander les droits.");
             
         }
-        catch (SqlException e)
+        catch (NpgsqlException e)
         {
             Console.WriteLine(e.ToString());
             return BadRequest(e.ToString());

@@ -59,9 +59,8 @@ namespace Frigg.Model
             cmd.Parameters.AddWithValue("@country", country);
             cmd.Parameters.AddWithValue("@longitude", lng);
             cmd.Parameters.AddWithValue("@latitude", lat);
-            // A null commentaire makes AddWithValue fail when the command runs, because Npgsql
-            // needs DBNull.Value for SQL NULL.
-            cmd.Parameters.AddWithValue("@commentaire", commentaire);
+            // Npgsql needs DBNull.Value for SQL NULL, so a null commentaire is passed as that.
+            cmd.Parameters.AddWithValue("@commentaire", (object?)commentaire ?? DBNull.Value);
             cmd.Parameters.AddWithValue("@id_client", idClient);
             cmd.Parameters.AddWithValue("@id_operateur", idOperateur);
             cmd.Parameters.AddWithValue("@created_by", createdBy);

@@ -84,8 +84,7 @@ namespace Frigg.Model
         {
             
             // Several string properties have no default, so an empty spreadsheet cell can leave
-            // them null. A null parameter makes the command fail at execution unless it is passed
-            // as DBNull.Value.
+            // them null. As in ContractMap, such a text is written as an empty string.
             string sql = "INSERT INTO Contrat_Minodex (created_at, updated_at, numero_adress, address, address2_compl, longitude, latitude, social_reason, file_pdf, numero_contract, id_type_contract, quantity, id_type_habitation, amount, treatment, treatment_at, ref_painting_city, ref_painting_renvotia, commentaire, district, client_name, shop_name, enabled, photo) " +
                 "VALUES (@created_at, @updated_at, @numero_adress, @address, @address2_compl, @longitude, @latitude, @social_reason, @file_pdf, @numero_contract, @id_type_contract, @quantity, @id_type_habitation, @amount, @treatment, @treatment_at, @ref_painting_city, @ref_painting_renvotia, @commentaire, @district, @client_name, @shop_name, @enabled, @photo) RETURNING id;";
 
@@ -98,8 +97,8 @@ namespace Frigg.Model
             cmd.Parameters.AddWithValue("@address2_compl", address2);
             cmd.Parameters.AddWithValue("@longitude", lng);
             cmd.Parameters.AddWithValue("@latitude", lat);
-            cmd.Parameters.AddWithValue("@social_reason", socialReason);
-            cmd.Parameters.AddWithValue("@file_pdf", pathFilePdf);
+            cmd.Parameters.AddWithValue("@social_reason", socialReason ?? "");
+            cmd.Parameters.AddWithValue("@file_pdf", pathFilePdf ?? "");
             cmd.Parameters.AddWithValue("@numero_contract", numeroContrat);
             cmd.Parameters.AddWithValue("@id_type_contract", idTypeContrat);
             cmd.Parameters.AddWithValue("@quantity", quantity);
@@ -107,14 +106,14 @@ namespace Frigg.Model
             cmd.Parameters.AddWithValue("@amount", amount);
             cmd.Parameters.AddWithValue("@treatment", treatment);
             cmd.Parameters.AddWithValue("@treatment_at", treatmentAt);
-            cmd.Parameters.AddWithValue("@ref_painting_city", refPaintingLyon);           
-            cmd.Parameters.AddWithValue("@ref_painting_renvotia", refPaintingRenvoTia);
-            cmd.Parameters.AddWithValue("@commentaire", commentaire);           
+            cmd.Parameters.AddWithValue("@ref_painting_city", refPaintingLyon ?? "");           
+            cmd.Parameters.AddWithValue("@ref_painting_renvotia", refPaintingRenvoTia ?? "");
+            cmd.Parameters.AddWithValue("@commentaire", commentaire ?? "");           
             cmd.Parameters.AddWithValue("@district", district);            
-            cmd.Parameters.AddWithValue("@client_name", clientName);
-            cmd.Parameters.AddWithValue("@shop_name", shopName);
+            cmd.Parameters.AddWithValue("@client_name", clientName ?? "");
+            cmd.Parameters.AddWithValue("@shop_name", shopName ?? "");
             cmd.Parameters.AddWithValue("@enabled", enabled);
-            cmd.Parameters.AddWithValue("@photo", pathPhoto);
+            cmd.Parameters.AddWithValue("@photo", pathPhoto ?? "");
 
             return cmd;
         }

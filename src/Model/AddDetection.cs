@@ -49,7 +49,7 @@ namespace Frigg.Model
             cmd.Parameters.AddWithValue("@country", country);
             cmd.Parameters.AddWithValue("@longitude", lng);
             cmd.Parameters.AddWithValue("@latitude", lat);
-            cmd.Parameters.AddWithValue("@commentaire", commentaire);
+            cmd.Parameters.AddWithValue("@commentaire", (object?)commentaire ?? DBNull.Value);
             cmd.Parameters.AddWithValue("@id_client", idClient);
             cmd.Parameters.AddWithValue("@created_by", createdBy);
             cmd.Parameters.AddWithValue("@created_at", DateTime.Now);

@@ -61,7 +61,7 @@ namespace Frigg.Model
             cmd.Parameters.AddWithValue("@country", country);
             cmd.Parameters.AddWithValue("@longitude", lng);
             cmd.Parameters.AddWithValue("@latitude", lat);
-            cmd.Parameters.AddWithValue("@commentaire", commentaire);
+            cmd.Parameters.AddWithValue("@commentaire", (object?)commentaire ?? DBNull.Value);
             cmd.Parameters.AddWithValue("@id_operateur", idOperateur);
             cmd.Parameters.AddWithValue("@finish_at", DateTime.Now);
 

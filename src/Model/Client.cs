@@ -34,7 +34,7 @@ namespace Frigg.Model
             configuration = (string)reader["configuration_filtre"];
             // An empty or missing config_photo keeps the empty list from AddClient, so configPhoto
             // is never null after loading.
-            string conf = (string)reader["config_photo"];
+            string? conf = reader["config_photo"] as string;
             if (!String.IsNullOrEmpty(conf))
                 configPhoto = JsonConvert.DeserializeObject<List<ConfigPhoto>>(conf);
         }

@@ -8,17 +8,17 @@ namespace Frigg.Tests;
 [Collection("api")]
 public class ChantierTests(Api api)
 {
-    public static object Worksite(string name, int client, int operateur, int[] prestations, int[] supports, string statut = "realiser", int id = 0) => new
+    public static object Worksite(string name, int client, int operateur, int[] prestations, int[] supports, string statut = "realiser", int id = 0, string? commentaire = "note") => new
     {
         id, name, numeroAddress = "2", address = "rue B", address2 = "bis", lat = 45.1, lng = 4.2, quartier = "Q", codeZip = "69001",
-        city = "Lyon", idClient = client, idOperateur = operateur, createdBy = 1, commentaire = "note", detection = false, statut,
+        city = "Lyon", idClient = client, idOperateur = operateur, createdBy = 1, commentaire, detection = false, statut,
         surface = 12.5, supports, prestations, photos = Array.Empty<object>(), tags = new Dictionary<string, string>(),
     };
 
-    public static object Detection(string name, int client, Dictionary<string, string> tags) => new
+    public static object Detection(string name, int client, Dictionary<string, string> tags, string? commentaire = "seen") => new
     {
         name, numeroAddress = "5", address = "rue D", address2 = "", lat = 45.2, lng = 4.3, quartier = "Q", codeZip = "69002",
-        city = "Lyon", idClient = client, createdBy = 1, commentaire = "seen", detection = true, statut = "demander",
+        city = "Lyon", idClient = client, createdBy = 1, commentaire, detection = true, statut = "demander",
         photos = Array.Empty<int>(), tags,
     };
 
@@ -81,6 +81,35 @@ public class ChantierTests(Api api)
             Assert.Equal([client], api.Sql("SELECT id_client FROM Chantier WHERE id = @p0;", await answer.Content.ReadFromJsonAsync<int>()));
         }
         Assert.Empty(api.Sql($"SELECT id FROM {table};"));
+    }
+
+    [Fact]
+    public async Task AddDetectionStoresAnEmptyTagAsNullAndABracketedKeyInItsColumn()
+    {
+        string table = Api.Unique("detection");
+        api.Sql($"CREATE TABLE {table} (id INTEGER, colour TEXT, size TEXT);");
+        int client = api.AddClient(table);
+
+        var answer = await api.As(1).PostAsJsonAsync("api/chantier/addDetection", Detection(Api.Unique("d"), client, new() { ["[colour]"] = "red", ["size"] = "" }));
+        int id = await answer.Content.ReadFromJsonAsync<int>();
+
+        Assert.Equal([id + "|red|null"], api.Sql($"SELECT id || '|' || colour || '|' || COALESCE(size, 'null') FROM {table};"));
+    }
+
+    [Fact]
+    public async Task AWorksiteAddedOrUpdatedAndADetectionWithoutACommentAreStored()
+    {
+        var admin = api.As(1);
+        int client = api.AddClient();
+        string name = Api.Unique("site");
+        await admin.PostAsJsonAsync("api/chantier/addChantier", Worksite(name, client, 7, [], [], commentaire: null));
+        int id = (int)api.Sql("SELECT id FROM Chantier WHERE name = @p0 AND commentaire IS NULL;", name).Single();
+
+        await admin.PostAsJsonAsync("api/chantier/updateChantier", Worksite(name, client, 8, [], [], "valider", id, commentaire: null));
+        Assert.Equal([5], api.Sql("SELECT statut FROM Chantier WHERE id = @p0 AND commentaire IS NULL;", id));
+
+        var detection = await admin.PostAsJsonAsync("api/chantier/addDetection", Detection(Api.Unique("d"), client, [], commentaire: null));
+        Assert.Equal([DBNull.Value], api.Sql("SELECT commentaire FROM Chantier WHERE id = @p0;", await detection.Content.ReadFromJsonAsync<int>()));
     }
 
     [Fact]

@@ -58,6 +58,18 @@ public class RuleTests(Api api)
         Assert.Empty(api.Sql("SELECT id FROM Contrat_Minodex WHERE shop_name = @p0;", shop));
     }
 
+    [Theory]
+    [InlineData("api/client/get?id=")]
+    [InlineData("api/config/get?idClient=")]
+    [InlineData("api/support/get?id=")]
+    [InlineData("api/prestation/get?id=")]
+    [InlineData("api/contract/get?id=")]
+    [InlineData("api/chantier/getChantierById?id=")]
+    public async Task AnIdThatNoRowHasIsNotFound(string url)
+    {
+        Assert.Equal(HttpStatusCode.NotFound, (await api.As(1).GetAsync(url + 0)).StatusCode);
+    }
+
     [Fact]
     public async Task DevelopmentModeServesSwagger()
     {
