@@ -1,6 +1,5 @@
 using Frigg.Model;
 using Frigg.Model.Enum;
-using Microsoft.Data.SqlClient;
 using Npgsql;
 
 namespace Frigg.Configuration;

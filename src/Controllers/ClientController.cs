@@ -4,7 +4,6 @@ namespace Frigg.Controllers
     using Frigg.Model;
     using Frigg.Configuration;
     using Npgsql;
-    using Microsoft.Data.SqlClient;
 
     /// <summary>
     /// Controller pour tous les traitements concernant les clients

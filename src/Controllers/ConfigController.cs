@@ -3,7 +3,6 @@ namespace Frigg.Controllers
     using Microsoft.AspNetCore.Mvc;
     using Frigg.Model;
     using Frigg.Configuration;
-    using Microsoft.Data.SqlClient;
     using Npgsql;
     using System.Text.Json;
     using System.Text.Json.Nodes;

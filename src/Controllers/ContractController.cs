@@ -2,7 +2,6 @@ using Frigg.Configuration;
 using Frigg.Model;
 using Frigg.Model.Enum;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Data.SqlClient;
 using Npgsql;
 using NpgsqlTypes;
 using System;

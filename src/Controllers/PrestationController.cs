@@ -3,7 +3,6 @@ using Frigg.Model.Enum;
 using Frigg.Configuration;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Data.SqlClient;
 using Npgsql;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Data;
 using System.ComponentModel.DataAnnotations;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Data.SqlClient;
 
 using Newtonsoft.Json;
 
