@@ -1,6 +1,5 @@
 using Frigg.Configuration;
 using Frigg.Model;
-using Microsoft.AspNetCore.Authentication.Certificate;
 using Npgsql;
 
 internal class Program

@@ -6,7 +6,6 @@ namespace Frigg.Controllers
     using Frigg.Configuration;
     using Frigg.Communication;
     using Npgsql;
-    using System.Net;
     using System.Text.RegularExpressions;
 
     /// <summary>

@@ -4,9 +4,6 @@ namespace Frigg.Controllers
     using Frigg.Model;
     using Frigg.Configuration;
     using Npgsql;
-    using System.Text.Json;
-    using System.Text.Json.Nodes;
-    using System.Web;
 
     [Route("api/config")]
     [ApiController]

@@ -3,10 +3,6 @@ using Frigg.Model;
 using Frigg.Model.Enum;
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
-using NpgsqlTypes;
-using System;
-using System.Collections.Generic;
-using System.Data.Common;
 
 namespace Frigg.Controllers
 {

@@ -2,11 +2,8 @@ using Frigg.Communication;
 using Frigg.Configuration;
 using Frigg.Model;
 using Frigg.Model.Enum;
-using Microsoft.AspNetCore.Cors;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
-using System;
 
 namespace Frigg.Controllers
 {

@@ -1,11 +1,8 @@
 using Frigg.Model;
 using Frigg.Model.Enum;
 using Frigg.Configuration;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Npgsql;
-using System;
-using System.Collections.Generic;
 
 namespace Frigg.Controllers
 {

@@ -1,18 +1,9 @@
-using System;
-using System.Collections.Generic;
 using System.Data;
-using System.ComponentModel.DataAnnotations;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-
-using Newtonsoft.Json;
 
 using Npgsql;
 
-using NpgsqlTypes;
-
 using Frigg.Model;
-using Frigg.Configuration;
 using Frigg.Model.Enum;
 
 namespace Frigg.Controllers;

@@ -1,4 +1,3 @@
-using Frigg.Model.Enum;
 using Frigg.Model.Interface;
 using Npgsql;
 

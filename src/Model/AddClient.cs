@@ -1,4 +1,3 @@
-using Frigg.Model.Interface;
 using Npgsql;
 using Newtonsoft.Json;
 

@@ -1,8 +1,5 @@
-using Frigg.Model.Enum;
 using Frigg.Model.Interface;
 using Npgsql;
-using System;
-using System.Collections.Generic;
 
 namespace Frigg.Model
 {

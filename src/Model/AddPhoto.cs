@@ -1,5 +1,4 @@
 using Frigg.Model.Enum;
-using Microsoft.AspNetCore.Http;
 
 namespace Frigg.Model
 {

@@ -1,6 +1,3 @@
-using Npgsql;
-using System.Collections.Generic;
-
 namespace Frigg.Model
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using ExcelMapper;
 using Npgsql;
-using System;
 
 namespace Frigg.Model
 {

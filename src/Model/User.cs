@@ -1,6 +1,4 @@
 using Npgsql;
-using System;
-using static System.Net.WebRequestMethods;
 
 namespace Frigg.Model
 {

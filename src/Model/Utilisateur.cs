@@ -2,7 +2,6 @@ using Frigg.Model.Enum;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Npgsql;
-using System;
 
 namespace Frigg.Model
 {

@@ -1,6 +1,3 @@
-using Npgsql;
-using System;
-
 namespace Frigg.Model
 {
     /// <summary>
