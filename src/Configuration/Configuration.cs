@@ -24,8 +24,8 @@ public class Configuration
     public static string getDataConnection()
     {
         string dataConnection = configuration.GetSection("Parameters").GetValue<string>("dataConnection");
-        byte[] bToString = Convert.FromBase64String(dataConnection);
-        string result = System.Text.Encoding.UTF8.GetString(bToString);
+        byte[] bytes = Convert.FromBase64String(dataConnection);
+        string result = System.Text.Encoding.UTF8.GetString(bytes);
         return result;
     }
 

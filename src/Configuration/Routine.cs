@@ -59,12 +59,12 @@ public class Routine
                 // Two matching rows count as a failure just as zero rows do.
                 if (listUsers.Count == 1)
                 {
-                    User user1 = listUsers[0];
-                    user1.token = token;
+                    User user = listUsers[0];
+                    user.token = token;
 
                     // Only client users get a second query. For other roles, client is left as the
                     // User constructor set it.
-                    if (user1.role == RoleUser.CLIENT)
+                    if (user.role == RoleUser.CLIENT)
                     {
                         using (NpgsqlConnection connection = new NpgsqlConnection(connectionString))
                         {
@@ -78,7 +78,7 @@ public class Routine
 
                             using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
                             {
-                                command.Parameters.AddWithValue("@id", user1.id);
+                                command.Parameters.AddWithValue("@id", user.id);
 
                                 Console.WriteLine("Check Token Data Successfully");
                                 NpgsqlDataReader reader = command.ExecuteReader(System.Data.CommandBehavior.Default);
@@ -86,7 +86,7 @@ public class Routine
                                 // kept. With no link, client is not assigned.
                                 while (reader.Read())
                                 {
-                                    user1.client = new Client(reader);
+                                    user.client = new Client(reader);
                                 }
 
                                 command.Dispose();
@@ -96,7 +96,7 @@ public class Routine
                         }
                     }
 
-                    return user1;
+                    return user;
                 }
             }
             else

@@ -31,13 +31,13 @@ namespace Frigg.Controllers
                     foreach (AddPhoto photo in value.photos)
                     {
                         string fileName = FileCommunication.saveFile(photo.photo, id, false);
-                        int TypePhoto = BDDCommunication.getTypePhotoByName(photo.type.ToString());
-                        BDDCommunication.insertPhoto(id, fileName, TypePhoto);
+                        int idTypePhoto = BDDCommunication.getTypePhotoByName(photo.type.ToString());
+                        BDDCommunication.insertPhoto(id, fileName, idTypePhoto);
                     }
 
-                    foreach (int idPresation in value.prestations)
+                    foreach (int idPrestation in value.prestations)
                     {
-                        BDDCommunication.insertChantierPrestation(id, idPresation);
+                        BDDCommunication.insertChantierPrestation(id, idPrestation);
                     }
 
                     foreach (int idSupport in value.supports)
@@ -49,7 +49,7 @@ namespace Frigg.Controllers
         }
 
         [HttpPost("addDetection")]
-        public IActionResult addChantier([FromBody] AddDetection value)
+        public IActionResult addDetection([FromBody] AddDetection value)
         {
             var authHeader = this.HttpContext.Request.Headers["Authorization"];
 
@@ -92,13 +92,13 @@ namespace Frigg.Controllers
                                 using (NpgsqlConnection connection2 = new NpgsqlConnection(connectionString))
                                 {
                                     connection2.Open();
-                                    string body = string.Join(", ", value.tags.Keys.ToArray());
-                                    body = body.Replace("[", "").Replace("]", "");
+                                    string columns = string.Join(", ", value.tags.Keys.ToArray());
+                                    columns = columns.Replace("[", "").Replace("]", "");
 
-                                    string body2 = string.Join(", @", value.tags.Keys.ToArray());
-                                    body2 = body2.Replace("[", "").Replace("]", "");
+                                    string parameters = string.Join(", @", value.tags.Keys.ToArray());
+                                    parameters = parameters.Replace("[", "").Replace("]", "");
 
-                                    string sql2 = "INSERT INTO " + client.dataBase + " (id, " + body + ") VALUES (@id, @" + body2 + ");";
+                                    string sql2 = "INSERT INTO " + client.dataBase + " (id, " + columns + ") VALUES (@id, @" + parameters + ");";
                                     Console.WriteLine(sql2);
                                     NpgsqlCommand command2 = new NpgsqlCommand(sql2, connection2);
 
@@ -152,13 +152,13 @@ namespace Frigg.Controllers
                     foreach (AddPhoto photo in value.photos)
                     {
                         string fileName = FileCommunication.saveFile(photo.photo, id, false);
-                        int TypePhoto = BDDCommunication.getTypePhotoByName(photo.type.ToString());
-                        BDDCommunication.insertPhoto(id, fileName, TypePhoto);
+                        int idTypePhoto = BDDCommunication.getTypePhotoByName(photo.type.ToString());
+                        BDDCommunication.insertPhoto(id, fileName, idTypePhoto);
                     }
 
-                    foreach (int idPresation in value.prestations)
+                    foreach (int idPrestation in value.prestations)
                     {
-                        BDDCommunication.insertChantierPrestation(id, idPresation);
+                        BDDCommunication.insertChantierPrestation(id, idPrestation);
                     }
 
                     foreach (int idSupport in value.supports)
@@ -185,7 +185,7 @@ namespace Frigg.Controllers
 
         [ProducesResponseType(typeof(List<Chantier>), 200)]
         [HttpGet("getChantierByClient")]
-        public IActionResult IActionResultGetByClient(int id)
+        public IActionResult GetByClient(int id)
         {
             User user = Routine.checkAuthorization(this.HttpContext.Request.Headers["Authorization"]);
 
@@ -198,7 +198,7 @@ namespace Frigg.Controllers
 
         [ProducesResponseType(typeof(List<Chantier>), 200)]
         [HttpGet("getChantierByUtilisateur")]
-        public IActionResult Get(int id)
+        public IActionResult GetByUtilisateur(int id)
         {
             User user = Routine.checkAuthorization(this.HttpContext.Request.Headers["Authorization"]);
 

@@ -41,7 +41,7 @@ namespace Frigg.Controllers
                                 }
                                 reader.Close();
 
-                                foreach (ClientUtilisateur cut in list)
+                                foreach (ClientUtilisateur clientUtilisateur in list)
                                 {
                                     string sql2 = "SELECT * FROM Utilisateur INNER JOIN Client_Utilisateur ON Utilisateur.id = Client_Utilisateur.id_user INNER JOIN RoleUser ON Utilisateur.id_role = RoleUser.id WHERE Client_Utilisateur.id_client = @id;";
                                     using (NpgsqlCommand command2 = new NpgsqlCommand(sql2, connection))
@@ -52,7 +52,7 @@ namespace Frigg.Controllers
 
                                         while (reader2.Read())
                                         {
-                                            cut.addUtilisateur(reader2);
+                                            clientUtilisateur.addUtilisateur(reader2);
                                         }
                                         reader2.Close();
                                     }

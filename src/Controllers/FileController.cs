@@ -27,9 +27,9 @@ namespace Frigg.Controllers
                 {
                     string fileName = FileCommunication.saveFile(file, idChantier, false);
 
-                    int id = BDDCommunication.getTypePhotoByName("detection");
+                    int idTypePhoto = BDDCommunication.getTypePhotoByName("detection");
 
-                    BDDCommunication.insertPhoto(idChantier, fileName, id);
+                    BDDCommunication.insertPhoto(idChantier, fileName, idTypePhoto);
                 }
                 else if( user == null)
                 {

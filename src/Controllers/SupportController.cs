@@ -29,8 +29,8 @@ public class SupportController : ControllerBase
 			if (user != null && user.role == RoleUser.ADMINISTRATEUR)
 			{
 
-				string connection = Frigg.Configuration.Configuration.getDataConnection();
-                using var con = new NpgsqlConnection(connection);
+				string connectionString = Frigg.Configuration.Configuration.getDataConnection();
+                using var con = new NpgsqlConnection(connectionString);
                 
                 Console.WriteLine("\nQuery data example:");
                 Console.WriteLine("=========================================\n");
@@ -84,8 +84,8 @@ public class SupportController : ControllerBase
 			if (user != null && user.role == RoleUser.ADMINISTRATEUR)
 			{
 
-				string connection = Frigg.Configuration.Configuration.getDataConnection();
-                using var con = new NpgsqlConnection(connection);
+				string connectionString = Frigg.Configuration.Configuration.getDataConnection();
+                using var con = new NpgsqlConnection(connectionString);
                 
                 Console.WriteLine("\nQuery data example:");
                 Console.WriteLine("=========================================\n");
@@ -141,11 +141,11 @@ public class SupportController : ControllerBase
                 // the Unauthorized response below.
                 if (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR)
                 {
-                    string connection = Frigg.Configuration.Configuration.getDataConnection();
+                    string connectionString = Frigg.Configuration.Configuration.getDataConnection();
                     List<Support> supportList = new List<Support>();
                     
                     // Connection with Npgsql
-                    using (var con = new NpgsqlConnection(connection))
+                    using (var con = new NpgsqlConnection(connectionString))
                     {
                         Console.WriteLine("\nQuery data example:");
                         Console.WriteLine("=========================================\n");
@@ -200,11 +200,11 @@ public class SupportController : ControllerBase
                 // Same rule as the list: administrators and operators only.
                 if (user.role == RoleUser.ADMINISTRATEUR || user.role == RoleUser.OPERATEUR)
                 {
-                    string connection = Frigg.Configuration.Configuration.getDataConnection();
+                    string connectionString = Frigg.Configuration.Configuration.getDataConnection();
                     List<Support> supportList = new List<Support>();
                     
                     // Connection with Npgsql
-                    using (var con = new NpgsqlConnection(connection))
+                    using (var con = new NpgsqlConnection(connectionString))
                     {
                         Console.WriteLine("\nQuery data example:");
                         Console.WriteLine("=========================================\n");

@@ -11,7 +11,7 @@ namespace Frigg.Model
             set;
         } = -1;
 
-        public byte[] b
+        public byte[] bytes
         {
             get;
             set;

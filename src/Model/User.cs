@@ -18,9 +18,9 @@ namespace Frigg.Model
         {
             // The role name is matched without regard to case; any unknown or empty name becomes
             // ERROR instead of throwing.
-            if (!System.Enum.TryParse(reader["name_role"].ToString(), true, out Enum.RoleUser roleUser_temp))
+            if (!System.Enum.TryParse(reader["name_role"].ToString(), true, out Enum.RoleUser roleUser))
             {
-                roleUser_temp = Enum.RoleUser.ERROR;
+                roleUser = Enum.RoleUser.ERROR;
             }
 
             id = (int)reader["id"];
@@ -30,7 +30,7 @@ namespace Frigg.Model
             sexe = (string)reader["sexe"];
             mobile = (string)reader["mobile"];
             enabled = (bool)reader["enabled"];
-            role = roleUser_temp;
+            role = roleUser;
         }
 
 

@@ -79,9 +79,9 @@ namespace Frigg.Model
         {
             // Role text is matched without regard to case, so "operateur" gives OPERATEUR; a name
             // that matches no member gives ERROR.
-            if (!System.Enum.TryParse(reader["name_role"].ToString(), true, out Enum.RoleUser roleUser_temp))
+            if (!System.Enum.TryParse(reader["name_role"].ToString(), true, out Enum.RoleUser roleUser))
             {
-                roleUser_temp = Enum.RoleUser.ERROR;
+                roleUser = Enum.RoleUser.ERROR;
 
             }
             // The password is not read, so it stays null on users loaded this way.
@@ -92,7 +92,7 @@ namespace Frigg.Model
             sexe = (string)reader["sexe"];
             mobile = (string)reader["mobile"];
             enabled = (bool)reader["enabled"];
-            role = roleUser_temp;
+            role = roleUser;
         }
 
         /// <summary>
