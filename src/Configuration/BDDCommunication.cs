@@ -10,8 +10,6 @@ namespace Frigg.Configuration;
 /// </summary>
 public class BDDCommunication
 {
-    #region SQLITEInsertCommand
-
     public static void insertGeneric()
     {
     }
@@ -176,4 +174,3 @@ public class BDDCommunication
         conn.Close();
     }
 }
-#endregion

@@ -25,26 +25,22 @@ public class Configuration
     {
         string dataConnection = configuration.GetSection("Parameters").GetValue<string>("dataConnection");
         byte[] bytes = Convert.FromBase64String(dataConnection);
-        string result = System.Text.Encoding.UTF8.GetString(bytes);
-        return result;
+        return System.Text.Encoding.UTF8.GetString(bytes);
     }
 
     public static int getIdLyon()
     {
         // GetValue<int> returns 0 when the key is absent.
-        int result = configuration.GetSection("Parameters").GetValue<int>("idLyon");
-        return result;
+        return configuration.GetSection("Parameters").GetValue<int>("idLyon");
     }
 
     public static string getPathPhoto()
     {
-        string result = configuration.GetSection("Parameters").GetValue<string>("pathPhoto");
-        return result;
+        return configuration.GetSection("Parameters").GetValue<string>("pathPhoto");
     }
 
     public static string getPathContrat()
     {
-        string result = configuration.GetSection("Parameters").GetValue<string>("pathContrat");
-        return result;
+        return configuration.GetSection("Parameters").GetValue<string>("pathContrat");
     }
 }

@@ -75,9 +75,7 @@ namespace Frigg.Controllers
                             NpgsqlCommand command = new NpgsqlCommand(sql1, connection);
 
                             command.Parameters.AddWithValue("@id", value.idClient);
-                            NpgsqlDataReader reader;
-
-                            reader = command.ExecuteReader();
+                            NpgsqlDataReader reader = command.ExecuteReader();
                             Model.Client client = new Model.Client();
                             while (reader.Read())
                             {
@@ -108,7 +106,7 @@ namespace Frigg.Controllers
                                     {
                                         if (!string.IsNullOrEmpty(valPair.Key))
                                         {
-                                            command2.Parameters.AddWithValue(String.Join("@", valPair.Key.Replace("[", "").Replace("]", "")), string.IsNullOrEmpty(valPair.Value) ? DBNull.Value : valPair.Value);
+                                            command2.Parameters.AddWithValue(valPair.Key.Replace("[", "").Replace("]", ""), string.IsNullOrEmpty(valPair.Value) ? DBNull.Value : valPair.Value);
                                         }
                                     }
 

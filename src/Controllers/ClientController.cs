@@ -86,9 +86,7 @@ namespace Frigg.Controllers
                             string sql = "SELECT * FROM Client WHERE enabled = TRUE;";
                             using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
                             {
-                                NpgsqlDataReader reader;
-
-                                reader = command.ExecuteReader();
+                                NpgsqlDataReader reader = command.ExecuteReader();
 
                                 while (reader.Read())
                                 {
@@ -149,9 +147,7 @@ namespace Frigg.Controllers
                             using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
                             {
                                 command.Parameters.AddWithValue("@id", id);
-                                NpgsqlDataReader reader;
-
-                                reader = command.ExecuteReader();
+                                NpgsqlDataReader reader = command.ExecuteReader();
                                 while (reader.Read())
                                 {
                                     list.Add(new ClientUtilisateur(reader));

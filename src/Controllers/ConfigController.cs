@@ -32,9 +32,7 @@ namespace Frigg.Controllers
                             using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
                             {
                                 command.Parameters.AddWithValue("@id", idClient);
-                                NpgsqlDataReader reader;
-
-                                reader = command.ExecuteReader();
+                                NpgsqlDataReader reader = command.ExecuteReader();
                                 while (reader.Read())
                                 {
                                     list.Add(new ClientUtilisateur(reader));

@@ -21,8 +21,6 @@ namespace Frigg.Controllers
 
                 User user = Routine.checkAuthorization(authorization);
 
-                string connectionString = Configuration.Configuration.getDataConnection();
-
                 if(user != null && file != null && file.Length > 0)
                 {
                     string fileName = FileCommunication.saveFile(file, idChantier, false);

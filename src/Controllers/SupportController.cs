@@ -50,7 +50,7 @@ public class SupportController : ControllerBase
                     cmd.Parameters.AddWithValue("@enabled", true);
                     
                     cmd.ExecuteNonQuery();
-                    Console.WriteLine($"Inserting Support Data Successfully");
+                    Console.WriteLine("Inserting Support Data Successfully");
                 }
 
                 con.Close();
@@ -104,7 +104,7 @@ public class SupportController : ControllerBase
                     cmd.Parameters.AddWithValue("@id", id);
                     
                     cmd.ExecuteNonQuery();
-                    Console.WriteLine($"Inserting Support Data Successfully");
+                    Console.WriteLine("Inserting Support Data Successfully");
                 }
 
                 con.Close();

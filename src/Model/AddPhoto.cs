@@ -4,7 +4,7 @@ namespace Frigg.Model
 {
     public class AddPhoto
     {
-        public IFormFile? photo { get; set; } = null!;
+        public IFormFile? photo { get; set; }
         public TypePhoto type { get; set; }
 
     }

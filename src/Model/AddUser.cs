@@ -10,8 +10,8 @@ namespace Frigg.Model
         public string name { get; set; } = "Bross";
         public string forname { get; set; } = "Mario";
         public string sexe { get; set; } = "M.";
-        public string? password { get; set; } = null!;
-        public string? mobile { get; set; } = null!;
+        public string? password { get; set; }
+        public string? mobile { get; set; }
         [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
         public RoleUser role { get; set; } = RoleUser.OPERATEUR;
         public bool enabled { get; set; } = true;

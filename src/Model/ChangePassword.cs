@@ -5,9 +5,9 @@ namespace Frigg.Model
     /// </summary>
     public class ChangePassword
     {
-        public string? token { get; set; } = null!;
+        public string? token { get; set; }
 
-        public string? oldPassword { get; set; } = null!;
+        public string? oldPassword { get; set; }
 
         public string newPassword { get; set; } = null!;
     }

@@ -7,9 +7,9 @@ namespace Frigg.Model
 
         public int id { get; set; }
         public string email { get; set; } = "";
-        public string? name { get; set; } = null!;
-        public string? forname { get; set; } = null!;
-        public string? mobile { get; set; } = null!;
+        public string? name { get; set; }
+        public string? forname { get; set; }
+        public string? mobile { get; set; }
         /// <summary>
         /// Overwrites all four columns for row id. A null name, forname or mobile fails at
         /// execution rather than keeping the old value. If no row matches id, nothing is changed.

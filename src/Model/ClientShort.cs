@@ -24,8 +24,8 @@ namespace Frigg.Model
             name = (string)reader["name"];
             raisonSocial = (string)reader["raison_social"];
             address = (string)reader["numero_address"]
-              + " " + "" + reader["address"]
-              + " " + "" + reader["address2"];
+              + " " + reader["address"]
+              + " " + reader["address2"];
             codeZip = (string)reader["code"];
             city = (string)reader["city"];
             lat = (double)(decimal)reader["latitude"];

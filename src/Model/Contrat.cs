@@ -60,7 +60,7 @@ namespace Frigg.Model
         {
             // Values go in as parameters, never spliced into the text, so quotes in names or
             // comments cannot alter the statement.
-            String query = $"INSERT INTO Contrat_Minodex (id, created_at, updated_at, numero_adress, address, address2_compl, longitude, latitude, social_reason, file_pdf, numero_contract, id_type_contract, quantity, id_type_habitation, amount, treatment, treatment_at, ref_painting_city, ref_painting_renvotia, commentaire, district, client_name, shop_name, enabled, photo) VALUES (@id, @created_at, @updated_at, @numero_adress, @address, @address2_compl, @longitude, @latitude, @social_reason, @file_pdf, @numero_contract, @id_type_contract, @quantity, @id_type_habitation, @amount, @treatment, @treatment_at, @ref_painting_city, @ref_painting_renvotia, @commentaire, @district, @client_name, @shop_name, @enabled, @photo);";
+            String query = "INSERT INTO Contrat_Minodex (id, created_at, updated_at, numero_adress, address, address2_compl, longitude, latitude, social_reason, file_pdf, numero_contract, id_type_contract, quantity, id_type_habitation, amount, treatment, treatment_at, ref_painting_city, ref_painting_renvotia, commentaire, district, client_name, shop_name, enabled, photo) VALUES (@id, @created_at, @updated_at, @numero_adress, @address, @address2_compl, @longitude, @latitude, @social_reason, @file_pdf, @numero_contract, @id_type_contract, @quantity, @id_type_habitation, @amount, @treatment, @treatment_at, @ref_painting_city, @ref_painting_renvotia, @commentaire, @district, @client_name, @shop_name, @enabled, @photo);";
             NpgsqlCommand cmd = new(query, connection);
 
             cmd.Parameters.AddWithValue("@id", id);
@@ -98,7 +98,7 @@ namespace Frigg.Model
         /// </summary>
         public NpgsqlCommand generateCommandUpdate(NpgsqlConnection connection)
         {
-            String query = $"UPDATE Contrat_Minodex SET updated_at = @updated_at, numero_adress = @numero_adress, address = @address, address2_compl = @address2_compl, longitude = @longitude, latitude = @latitude, social_reason = @social_reason, file_pdf = @file_pdf, numero_contract = @numero_contract, id_type_contract = @id_type_contract, quantity = @quantity, id_type_habitation = @id_type_habitation, amount = @amount, treatment = @treatment, treatment_at = @treatment_at, ref_painting_city = @ref_painting_city, ref_painting_renvotia = @ref_painting_renvotia, commentaire = @commentaire, district = @district, client_name = @client_name, shop_name = @shop_name, enabled = @enabled, photo = @photo WHERE id = @id;";
+            String query = "UPDATE Contrat_Minodex SET updated_at = @updated_at, numero_adress = @numero_adress, address = @address, address2_compl = @address2_compl, longitude = @longitude, latitude = @latitude, social_reason = @social_reason, file_pdf = @file_pdf, numero_contract = @numero_contract, id_type_contract = @id_type_contract, quantity = @quantity, id_type_habitation = @id_type_habitation, amount = @amount, treatment = @treatment, treatment_at = @treatment_at, ref_painting_city = @ref_painting_city, ref_painting_renvotia = @ref_painting_renvotia, commentaire = @commentaire, district = @district, client_name = @client_name, shop_name = @shop_name, enabled = @enabled, photo = @photo WHERE id = @id;";
             NpgsqlCommand cmd = new(query, connection);
 
             // The id is only used in the WHERE clause: if no row has this id, nothing is updated
